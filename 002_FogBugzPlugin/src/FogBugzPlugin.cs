@@ -41,7 +41,7 @@ namespace FogBugzPlugin
 		{
 			get
 			{
-				return PluginFlags.Clickable | PluginFlags.Tooltip;
+				return PluginFlags.OverrideUrl | PluginFlags.Configurable;
 			}
 		}
 

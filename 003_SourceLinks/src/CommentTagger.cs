@@ -57,7 +57,7 @@ internal sealed class CommentTagger : ITagger<SourceLinkMarkerTag>
                 // to a snapshot position. For example, a comment starting at 120 with a match at
                 // index 7 gives a span starting at 127.
                 SnapshotSpan span = new SnapshotSpan(snapshot, globalOffset + match.Index, match.Length);
-                SourceLinkMarkerTag tag = new SourceLinkMarkerTag(match, regex, span, SourceLinkManager.Options.a(i), SourceLinkManager.LinkPlugins[i]);
+                SourceLinkMarkerTag tag = new SourceLinkMarkerTag(match, regex, span, SourceLinkManager.Options.GetLinkOptions(i), SourceLinkManager.LinkPlugins[i]);
                 yield return new TagSpan<SourceLinkMarkerTag>(span, tag);
                 match = this.Match(match, out matchTimedOut, SourceLinkManager.GetRegexTimeout());
                 if (matchTimedOut)

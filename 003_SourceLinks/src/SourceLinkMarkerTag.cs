@@ -244,12 +244,12 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
                 PluginFlags flags = _plugin.Flags;
                 // Execute takes precedence over the URL flag; either way the plugin branch
                 // returns, and any exception falls through to the configured link.
-                if (flags.HasFlag(PluginFlags.executePlugin))
+                if (flags.HasFlag(PluginFlags.OverrideExecute))
                 {
                     _plugin.Execute(BuildContext());
                     return;
                 }
-                else if (flags.HasFlag(PluginFlags.urlPlugin))
+                else if (flags.HasFlag(PluginFlags.OverrideUrl))
                 {
                     string url = _plugin.GetUrl(BuildContext());
                     if (!string.IsNullOrWhiteSpace(url))

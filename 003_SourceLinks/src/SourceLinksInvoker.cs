@@ -100,7 +100,7 @@ class SourceLinksInvoker : IMethodInvoker
 
             for (int n = 0; n < SourceLinkManager.Options.LinksCount; n++)
             {
-                HwLinkOptions link = SourceLinkManager.Options.GetLink(n);
+                HwLinkOptions link = SourceLinkManager.Options.GetLinkOptions(n);
 
                 // The first link whose name matches exactly (case-sensitive) wins; if none
                 // matches, nothing happens and nothing is logged.
@@ -145,7 +145,7 @@ class SourceLinksInvoker : IMethodInvoker
 
             for (int n = 0; n < SourceLinkManager.Options.LinksCount; n++)
             {
-                HwLinkOptions link = SourceLinkManager.Options.GetLink(n);
+                HwLinkOptions link = SourceLinkManager.Options.GetLinkOptions(n);
 
                 if ((link != null) && link.Name.Equals(linkName))
                 {

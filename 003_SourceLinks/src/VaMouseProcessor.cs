@@ -140,15 +140,15 @@ sealed class VaMouseProcessor : MouseProcessorBase
 
         PluginFlags flags = slTag.GetFlags();
 
-        // Overlay plug-ins get their tooltip synchronously on the UI thread; others are fetched on
-        // a worker thread.
-        if (flags.HasFlag(PluginFlags.IPluginOverlay))
+        // Plug-ins with GetTooltipInUIThread get their tooltip synchronously on the UI thread; others
+        // are fetched on a worker thread.
+        if (flags.HasFlag(PluginFlags.GetTooltipInUIThread))
         {                
             try
             {                
                 // Any exception from the plug-in tooltip is swallowed so hovering never breaks the
                 // editor.
-                ShowToolTip(slTag.GetTooltip(), !slTag.GetFlags().HasFlag(PluginFlags.IPluginItaliciseMarker), e);
+                ShowToolTip(slTag.GetTooltip(), !slTag.GetFlags().HasFlag(PluginFlags.DisableTooltipTheming), e);
             }
             catch
             {
@@ -356,7 +356,7 @@ sealed class VaMouseProcessor : MouseProcessorBase
                         return;
                     }
 
-                    italicise = !TagAccess.GetFlags().HasFlag(PluginFlags.IPluginItaliciseMarker);
+                    italicise = !TagAccess.GetFlags().HasFlag(PluginFlags.DisableTooltipTheming);
                 }
 
                 // The tooltip is shown through the captured UI context, because WPF objects must

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using VAOpsWinForms;
-using ShellOpsWrap;
-using VAX.Services.Interop;
 
 namespace DradaVia.SourceLinks {
     public partial class HwOptionsCtrl : UserControl {
@@ -166,7 +164,7 @@ namespace DradaVia.SourceLinks {
                e.Item = new ListViewItem(new string[4]);
             }
 
-            HwLinkOptions linkOption = _options.GetLink(e.ItemIndex);
+            HwLinkOptions linkOption = _options.GetLinkOptions(e.ItemIndex);
             e.Item.Tag = linkOption;
             e.Item.Text = linkOption.Name;
             // Disabled links are drawn in gray text.
@@ -304,15 +302,15 @@ namespace DradaVia.SourceLinks {
             try {
                IPlugin plugin = SourceLinkManager.Plugins[_cboPlugin.SelectedIndex - 1];
                var flags = plugin == null ? 0 : plugin.Flags;
-               _btnPluginConfig.Enabled = flags.HasFlag(PluginFlags.CONFIG);
+               _btnPluginConfig.Enabled = flags.HasFlag(PluginFlags.Configurable);
                
                try {
-                  // A plugin that sets neither READMARKERCX nor GENERIC gets the default layout.
-                  if (plugin == null || (!flags.HasFlag(PluginFlags.READMARKERCX) && !flags.HasFlag(PluginFlags.GENERIC))) {
+                  // A plugin that sets neither OverrideExecute nor OverrideUrl gets the default layout.
+                  if (plugin == null || (!flags.HasFlag(PluginFlags.OverrideExecute) && !flags.HasFlag(PluginFlags.OverrideUrl))) {
                      action();
                   }
-                  else if (flags.HasFlag(PluginFlags.READMARKERCX)) {
-                     // For READMARKERCX the plugin decides the behavior, URL and arguments, so
+                  else if (flags.HasFlag(PluginFlags.OverrideExecute)) {
+                     // For OverrideExecute the plugin decides the behavior, URL and arguments, so
                      // those fields are cleared and locked.
                      _cboBehavior.Items.Clear();
                      _cboBehavior.SelectedIndex = -1;
@@ -322,13 +320,13 @@ namespace DradaVia.SourceLinks {
                      _txtUrlExe.Enabled = false;
                      _txtUrlExe.Text = PluginDefinedStr;
                   }
-                  else if (flags.HasFlag(PluginFlags.GENERIC)) {
+                  else if (flags.HasFlag(PluginFlags.OverrideUrl)) {
                      _cboBehavior.Items.Clear();
                      _cboBehavior.Items.AddRange(new object[]{
                         BehaviorString(HwLinkOptions.LinkBehavior.OpenInExtBrowser),
                         BehaviorString(HwLinkOptions.LinkBehavior.OpenInIntBrowser)});
 
-                     // A GENERIC plugin offers only two behaviors, so a previous Shell Execute
+                     // An OverrideUrl plugin offers only two behaviors, so a previous Shell Execute
                      // choice at index 2 falls back to 0. For example, lastBehaviorIndex 2 becomes
                      // 0.
                      if(lastBehaviorIndex >= 2 || lastBehaviorIndex <= -1) {
@@ -473,7 +471,7 @@ namespace DradaVia.SourceLinks {
                _txtUrlExe.Enabled = false;
                _txtArgs.Enabled = false;
             }
-            // Behavior stays disabled while no value is chosen, for example after a READMARKERCX
+            // Behavior stays disabled while no value is chosen, for example after an OverrideExecute
             // plugin cleared the list.
             _cboBehavior.Enabled = _cboBehavior.SelectedIndex >= 0 && enable;
             _cboDataType.Enabled = enable;
