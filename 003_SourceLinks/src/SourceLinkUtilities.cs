@@ -501,6 +501,13 @@ internal static class SourceLinkUtilities
                     return (T)(object)(bytes.Length != 0 && bytes[0] > 0);
                 }
 
+                // Bytes are stored as one-byte binary values too.
+                if (type == typeof(byte) && value is byte[])
+                {
+                    byte[] bytes = value as byte[];
+                    return bytes.Length != 0 ? (T)(object)bytes[0] : defaultValue;
+                }
+
                 if (type.IsEnum)
                 {
                     if (value is string)
