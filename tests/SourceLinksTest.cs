@@ -37,7 +37,7 @@ public abstract class SourceLinksTest : IDisposable
         get { return TestLog.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None); }
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         if (Va.IsAstEnabled())
             Va.SetAstEnabled(false);
