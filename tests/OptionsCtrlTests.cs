@@ -20,7 +20,8 @@ public class OptionsCtrlTests : SourceLinksTest
             new LoggingPlugin("Cfg", PluginFlags.Configurable),
             new LoggingPlugin("Exec", PluginFlags.OverrideExecute),
             new FogBugzPlugin.FogBugzPlugin() });
-        m_options.AddLinks(new[] { new HwLinkOptions { Name = "Wiki", Keywords = "wiki", UrlExe = "http://wiki/$(VALUE)" } });
+        m_options.AddLinks(new[] { new HwLinkOptions { Name = "Tool", Keywords = "tool", UrlExe = "tool.exe", Args = "-v $(VALUE)",
+            Behavior = HwLinkOptions.LinkBehavior.ShellExecute } });
         m_form.Controls.Add(m_ctrl);
         m_form.Show();
         m_ctrl.Init(m_options);
@@ -49,7 +50,7 @@ public class OptionsCtrlTests : SourceLinksTest
         ListView list = Find<ListView>("_lstLinks");
         Assert.Equal(2, list.VirtualListSize);
         Assert.Equal(new[] { "FogBugz", "case,bug" }, new[] { list.Items[0].Text, list.Items[0].SubItems[1].Text });
-        Assert.Equal(new[] { "Wiki", "http://wiki/$(VALUE)" }, new[] { list.Items[1].Text, list.Items[1].SubItems[2].Text });
+        Assert.Equal(new[] { "Tool", "tool.exe -v $(VALUE)" }, new[] { list.Items[1].Text, list.Items[1].SubItems[2].Text });
         Assert.Equal(new[] { "None", "Cfg", "Exec", "FogBugzPlugin" }, Find<ComboBox>("_cboPlugin").Items.Cast<string>());
     }
 
@@ -69,7 +70,9 @@ public class OptionsCtrlTests : SourceLinksTest
         Assert.True(configure.Enabled);
         configure.PerformClick();
         Assert.Contains("Configure called.", LogLines);
-        Assert.Equal("http://wiki/$(VALUE)", url.Text);
+        Assert.Equal("Shell Execute", behavior.Text);
+        Assert.Equal(new[] { "tool.exe", "-v $(VALUE)" }, new[] { url.Text, args.Text });
+        Assert.True(args.Enabled);
 
         plugin.SelectedIndex = 2;
         Assert.False(configure.Enabled);
@@ -119,6 +122,6 @@ public class OptionsCtrlTests : SourceLinksTest
 
         SelectRow(0);
         Find<Button>("_btnDelLink").PerformClick();
-        Assert.Equal(new[] { "Wiki", "(name)" }, new[] { m_options.GetLinkOptions(0).Name, m_options.GetLinkOptions(1).Name });
+        Assert.Equal(new[] { "Tool", "(name)" }, new[] { m_options.GetLinkOptions(0).Name, m_options.GetLinkOptions(1).Name });
     }
 }

@@ -172,7 +172,7 @@ namespace DradaVia.SourceLinks {
             e.Item.SubItems[1].Text = linkOption.Keywords;
             e.Item.SubItems[2].Text = linkOption.UrlExe;
             if (linkOption.Args.Length > 0) {
-               e.Item.SubItems[3].Text += " " + linkOption.Args;
+               e.Item.SubItems[2].Text += " " + linkOption.Args;
             }
          }
       }
@@ -288,7 +288,7 @@ namespace DradaVia.SourceLinks {
              _cboBehavior.Enabled = true;
              // This is false only when no plugin entry is selected.
              _txtUrlExe.Enabled = _cboPlugin.SelectedIndex >= 0;
-             _txtArgs.Enabled = _txtUrlExe.Enabled && lastBehaviorIndex != (int)HwLinkOptions.LinkBehavior.ShellExecute;
+             _txtArgs.Enabled = _txtUrlExe.Enabled && lastBehaviorIndex == (int)HwLinkOptions.LinkBehavior.ShellExecute;
              _txtArgs.Text = _txtArgs.Enabled ? linkOption.Args : String.Empty;
              _txtUrlExe.Text = _txtUrlExe.Enabled ? linkOption.UrlExe : String.Empty;
           };
