@@ -36,7 +36,7 @@ namespace VAOpsWinNet
         {
             if (m_page != null)
             {
-                m_page.OnHelpItemChanged(this);
+                m_page.OnHelpItemChanged();
             }
         }
     }

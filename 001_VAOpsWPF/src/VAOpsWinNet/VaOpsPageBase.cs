@@ -152,7 +152,7 @@ namespace VAOpsWinNet
             m_help_items.Add(item);
         }
 
-        internal void OnHelpItemChanged(HtmlHelpItem item)
+        internal void OnHelpItemChanged()
         {
             EventHandler handler = HelpChanged;
             if (handler != null)
