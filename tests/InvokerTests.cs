@@ -65,12 +65,14 @@ public class InvokerTests : SourceLinksTest
         Va.StartOrEndTest("Editor_Test", true);
         Assert.Equal(1, SourceLinkManager.Options.LinksCount);
 
-        SourceLinkManager.Options.EnabledInVATests = true;
-        Va.StartOrEndTest("Editor_Test", true);
-        Assert.Equal(0, SourceLinkManager.Options.LinksCount);
-
+        HwOptions saved = HwOptions.SavedInRegistry;
+        saved.EnabledInVATests = true;
+        saved.Save();
         Va.StartOrEndTest("SourceLinks_Test", true);
         Assert.Equal(1, SourceLinkManager.Options.LinksCount);
+
+        Va.StartOrEndTest("Editor_Test", true);
+        Assert.Equal(0, SourceLinkManager.Options.LinksCount);
     }
 
     [Fact]

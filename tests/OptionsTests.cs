@@ -66,7 +66,8 @@ public class OptionsTests : SourceLinksTest
         SourceLinkManager.ApplyOptions(OptionsWith(
             new HwOptions().GetLinkOptions(0),
             new HwLinkOptions { Name = "Doc", Keywords = "see, ,doc", KeywordSfx = ":", ValueType = ValueType.String },
-            new HwLinkOptions { Name = "Page", Keywords = "RE=wiki/(?<Keyword>page)=(?<Value>\\w+)" }));
+            new HwLinkOptions { Name = "Page", Keywords = "RE=wiki/(?<Keyword>page)=(?<Value>\\w+)" },
+            new HwLinkOptions { Name = "Ticket", Keywords = "case", KeywordSfx = ":-]" }));
         Regex number = SourceLinkManager.LinkRegexes[0];
         Regex text = SourceLinkManager.LinkRegexes[1];
 
@@ -84,6 +85,10 @@ public class OptionsTests : SourceLinksTest
         Match page = SourceLinkManager.LinkRegexes[2].Match("// wiki/page=Home");
         Assert.Equal("page", page.Groups["Keyword"].Value);
         Assert.Equal("Home", page.Groups["Value"].Value);
+
+        Regex ticket = SourceLinkManager.LinkRegexes[3];
+        Assert.Equal("12", ticket.Match("case:- 12").Groups["Value"].Value);
+        Assert.Equal("12", ticket.Match("case:] 12").Groups["Value"].Value);
     }
 
     [Fact]
@@ -95,7 +100,8 @@ public class OptionsTests : SourceLinksTest
             new HwOptions().GetLinkOptions(0),
             new HwLinkOptions { Name = "Off", Keywords = "off", Enabled = false, PluginName = "FogBugzPlugin" },
             new HwLinkOptions { Name = "Broken", Keywords = "RE=(unclosed" },
-            new HwLinkOptions { Name = "Other", Keywords = "other", PluginName = "NoSuchPlugin" }));
+            new HwLinkOptions { Name = "Other", Keywords = "other", PluginName = "NoSuchPlugin" },
+            new HwLinkOptions { Name = "new item" }));
 
         Assert.Same(plugin, SourceLinkManager.LinkPlugins[0]);
         Assert.Same(plugin, SourceLinkManager.LinkPlugins[1]);
@@ -103,6 +109,7 @@ public class OptionsTests : SourceLinksTest
         Assert.Null(SourceLinkManager.LinkRegexes[2]);
         Assert.NotNull(SourceLinkManager.LinkRegexes[3]);
         Assert.Null(SourceLinkManager.LinkPlugins[3]);
+        Assert.Null(SourceLinkManager.LinkRegexes[4]);
     }
 
     [Fact]

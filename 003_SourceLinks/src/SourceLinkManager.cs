@@ -335,7 +335,7 @@ static class SourceLinkManager
         // The keyword must be followed by one or more suffix characters or whitespace, so a
         // keyword with no separator before its value never matches. The suffix is escaped so
         // characters such as ']' or '-' stay literal inside the class.
-        p += "[" + Regex.Escape( sfx ) + "\\s]+";
+        p += "[" + Regex.Escape( sfx ).Replace( "-", "\\-" ).Replace( "]", "\\]" ) + "\\s]+";
 
         switch( link.ValueType )
         {

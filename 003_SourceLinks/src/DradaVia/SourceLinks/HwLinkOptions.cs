@@ -32,7 +32,7 @@ namespace DradaVia.SourceLinks {
         }
 
         public string[] GetKeywords() {
-            return Keywords.Split(',');
+            return Keywords.Length == 0 ? new string[0] : Keywords.Split(',');
         }
 
         /// <summary>

@@ -85,10 +85,10 @@ namespace DradaVia.SourceLinks {
 
         /// <summary>
         /// The known options that action scripts run against, whatever the user saved: the
-        /// defaults, enabled.
+        /// defaults, enabled, with the user's choice of running in other VA tests.
         /// </summary>
         public static HwOptions ASTOptions {
-            get { return new HwOptions { Enabled = true }; }
+            get { return new HwOptions { Enabled = true, EnabledInVATests = SavedInRegistry.EnabledInVATests }; }
         }
 
         public void Save() {
