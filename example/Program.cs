@@ -16,6 +16,9 @@ static class Program
             return 1;
         }
 
+        // The default registry root asks the IDE for its version, so the saved options that the
+        // AST options read come from a root of the example's own.
+        SourceLinkUtilities.SetRegistryRoot(@"Software\SourceLinksExample");
         VaManagedService va = VaManagedService.Get();
         va.SetAstEnabled(true);
         HwPackage.EnsurePackageInitialized();
