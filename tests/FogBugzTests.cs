@@ -48,6 +48,23 @@ public class FogBugzTests : IDisposable
         return connection;
     }
 
+    /// <summary>
+    /// Runs the action while a timer closes the "Error" message boxes it shows.
+    /// </summary>
+    static void ClosingErrorBoxes(Action action)
+    {
+        using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+        {
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Error").ToList())
+                    box.Close();
+            };
+            timer.Start();
+            action();
+        }
+    }
+
     [Fact]
     public void LogOnKeepsTheSessionForTheNextStart()
     {
@@ -60,22 +77,24 @@ public class FogBugzTests : IDisposable
         Assert.Equal(m_url, next.Server);
         Assert.Equal("dev@example.com", next.UserId);
         Assert.Equal(connection.SessionString, next.SessionString);
+
+        // Logging off ends the session at the server too, so the token saved before is refused.
+        connection.LogOff();
+        Assert.Equal("", new Plugin().GetTooltip(new MarkerContext { ValueText = "123" }));
+
+        // A saved session on a server that is gone does not keep a new logon from working.
+        PluginUtils.SaveSettings(typeof(Plugin), new Hashtable { { "apiurl", "http://127.0.0.1:1/api.asp?" }, { "sesstr", "stale" } });
+        var stale = new FogBugzApiConnection();
+        stale.LogOn(m_url, "dev@example.com", "secret");
+        Assert.True(stale.LoggedOn);
+        Assert.NotEqual("stale", stale.SessionString);
     }
 
     [Fact]
     public void LogOnWithAWrongPasswordStaysLoggedOff()
     {
-        // LogOn shows the server's reason in a message box; the timer closes it.
-        using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
-        {
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Error").ToList())
-                    box.Close();
-            };
-            timer.Start();
-            Assert.False(LogOnAndSave("wrong").LoggedOn);
-        }
+        // LogOn shows the server's reason in a message box.
+        ClosingErrorBoxes(() => Assert.False(LogOnAndSave("wrong").LoggedOn));
     }
 
     [Fact]
@@ -124,6 +143,13 @@ public class FogBugzTests : IDisposable
         var connection = new FogBugzApiConnection();
         var dialog = new FogBugzConfigDlg(connection);
         dialog.Show();
+        // A malformed address is reported, and the dialog stays open with its cursor back.
+        dialog.Controls["_server"].Text = "http://";
+        ClosingErrorBoxes(((Button)dialog.Controls["_logOnOffBtn"]).PerformClick);
+        Assert.False(connection.LoggedOn);
+        Assert.False(dialog.IsDisposed);
+        Assert.Equal(Cursors.Default, dialog.Cursor);
+
         dialog.Controls["_server"].Text = m_url;
         dialog.Controls["_userId"].Text = "dev@example.com";
         dialog.Controls["_password"].Text = "secret";

@@ -138,9 +138,15 @@ namespace FogBugzPlugin
 			// it first.
 			if ( LoggedOn )
 			{
-				// Exceptions from Request are not caught here. They reach the caller before the
-				// fields below are cleared.
-				Request( _apiUrl + "cmd=logoff" );
+				// The request carries the token, so the server ends that session. A server that
+				// can't be reached ends nothing, and the fields below are cleared all the same.
+				try
+				{
+					Request( _apiUrl + "token=" + _sessionString + "&cmd=logoff" );
+				}
+				catch ( Exception )
+				{
+				}
 			}
 
 			// Clear out the information.

@@ -72,12 +72,21 @@ namespace FogBugzPlugin
 			}
 			else
 			{
-				// Make sure the address is constructed to include http://
-				UriBuilder builder = new UriBuilder( _server.Text );
-				string url = builder.Uri.AbsoluteUri;
+				try
+				{
+					// Make sure the address is constructed to include http://
+					UriBuilder builder = new UriBuilder( _server.Text );
+					string url = builder.Uri.AbsoluteUri;
 
-				// Log onto the server with the given credentials.
-				_connection.LogOn( url, _userId.Text, _password.Text );
+					// Log onto the server with the given credentials.
+					_connection.LogOn( url, _userId.Text, _password.Text );
+				}
+				catch ( UriFormatException ex )
+				{
+					// A malformed address is shown as LogOn shows its errors, and the dialog stays
+					// open for another try.
+					MessageBox.Show( ex.Message, "Error" );
+				}
 			}
 
 			// Refresh the values in the edit boxes.
