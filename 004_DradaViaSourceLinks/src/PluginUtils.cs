@@ -50,10 +50,15 @@ namespace DradaVia.SourceLinks
                 // user and assembly.
                 Stream stream = new IsolatedStorageFileStream(t.GUID.ToString(), FileMode.Open, isoStore);
 
-                IFormatter formatter = new BinaryFormatter();
-                settings = formatter.Deserialize(stream) as Hashtable;
-
-                stream.Close();
+                try
+                {
+                    IFormatter formatter = new BinaryFormatter();
+                    settings = formatter.Deserialize(stream) as Hashtable;
+                }
+                finally
+                {
+                    stream.Close();
+                }
             }
             catch (Exception)
             {
@@ -68,14 +73,19 @@ namespace DradaVia.SourceLinks
             {
                 IsolatedStorageFile isoStore;
                 isoStore = IsolatedStorageFile.GetUserStoreForAssembly();
-                // FileMode.Create overwrites earlier settings; errors are silently dropped and the
-                // stream stays open if serialization throws.
+                // FileMode.Create overwrites earlier settings; errors are silently dropped, and the
+                // stream is closed whether serialization succeeds or throws.
                 Stream stream = new IsolatedStorageFileStream(t.GUID.ToString(), FileMode.Create, isoStore);
 
-                IFormatter formatter = new BinaryFormatter();
-                formatter.Serialize(stream, settings);
-
-                stream.Close();
+                try
+                {
+                    IFormatter formatter = new BinaryFormatter();
+                    formatter.Serialize(stream, settings);
+                }
+                finally
+                {
+                    stream.Close();
+                }
             }
             catch (Exception)
             {
