@@ -84,5 +84,7 @@ public class InvokerTests : SourceLinksTest
         Assert.Equal("FileName: ../work/Proj/src/Timeline.sln", lines[0].TrimEnd('\r'));
         Assert.Equal("Line: 4", lines[1].TrimEnd('\r'));
         Assert.Equal("FileName: ../c/d/e/App.cpp", lines[lines.Length - 1]);
+        Assert.Equal("FileName: Timeline.sln\nFileName: Timeline.sln",
+            LoggingPlugin.TransformFileNameLine("FileName: Timeline_winall_5.sln\nFileName: Timeline_win8.sln"));
     }
 }

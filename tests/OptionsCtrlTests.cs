@@ -87,6 +87,8 @@ public class OptionsCtrlTests : SourceLinksTest
     [Fact]
     public void EditsAreCommittedWhenAnotherRowIsSelected()
     {
+        // Passing over the Shell Execute row commits its args as they were.
+        SelectRow(1);
         SelectRow(0);
         TextBox keywords = Find<TextBox>("_txtKeywords");
         Label label = Find<Label>("lblKeywords");
@@ -104,6 +106,7 @@ public class OptionsCtrlTests : SourceLinksTest
         Assert.Equal("case (?<Value>\\d+)", link.GetRegexPattern());
         Assert.Equal("FogBugzPlugin", link.PluginName);
         Assert.Equal("&Keywords", label.Text);
+        Assert.Equal("-v $(VALUE)", m_options.GetLinkOptions(1).Args);
     }
 
     [Fact]

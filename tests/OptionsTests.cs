@@ -65,7 +65,7 @@ public class OptionsTests : SourceLinksTest
     {
         SourceLinkManager.ApplyOptions(OptionsWith(
             new HwOptions().GetLinkOptions(0),
-            new HwLinkOptions { Name = "Doc", Keywords = "see, ,doc", KeywordSfx = ":", ValueType = ValueType.String },
+            new HwLinkOptions { Name = "Doc", Keywords = " ,see, ,doc", KeywordSfx = ":", ValueType = ValueType.String },
             new HwLinkOptions { Name = "Page", Keywords = "RE=wiki/(?<Keyword>page)=(?<Value>\\w+)" },
             new HwLinkOptions { Name = "Ticket", Keywords = "case", KeywordSfx = ":-]" }));
         Regex number = SourceLinkManager.LinkRegexes[0];
@@ -81,6 +81,7 @@ public class OptionsTests : SourceLinksTest
         Assert.Equal("two words", text.Match("see: \"two words\"").Groups["Value"].Value);
         Assert.Equal("x y", text.Match("doc:'x y'").Groups["Value"].Value);
         Assert.Equal("bare", text.Match("doc: bare rest").Groups["Value"].Value);
+        Assert.False(text.Match("plain words").Success);
 
         Match page = SourceLinkManager.LinkRegexes[2].Match("// wiki/page=Home");
         Assert.Equal("page", page.Groups["Keyword"].Value);
@@ -101,7 +102,8 @@ public class OptionsTests : SourceLinksTest
             new HwLinkOptions { Name = "Off", Keywords = "off", Enabled = false, PluginName = "FogBugzPlugin" },
             new HwLinkOptions { Name = "Broken", Keywords = "RE=(unclosed" },
             new HwLinkOptions { Name = "Other", Keywords = "other", PluginName = "NoSuchPlugin" },
-            new HwLinkOptions { Name = "new item" }));
+            new HwLinkOptions { Name = "new item" },
+            new HwLinkOptions { Name = "Blank", Keywords = " , " }));
 
         Assert.Same(plugin, SourceLinkManager.LinkPlugins[0]);
         Assert.Same(plugin, SourceLinkManager.LinkPlugins[1]);
@@ -110,6 +112,7 @@ public class OptionsTests : SourceLinksTest
         Assert.NotNull(SourceLinkManager.LinkRegexes[3]);
         Assert.Null(SourceLinkManager.LinkPlugins[3]);
         Assert.Null(SourceLinkManager.LinkRegexes[4]);
+        Assert.Null(SourceLinkManager.LinkRegexes[5]);
     }
 
     [Fact]

@@ -121,8 +121,7 @@ internal sealed class CommentTagger : ITagger<SourceLinkMarkerTag>
         {
             int count = lines.Count;
             // Plain-text buffers skip the classifier and scan each view line whole, including its
-            // line break. Each requested span overlapping a line triggers its own scan, so if the
-            // same line overlaps two spans, its tags are produced twice.
+            // line break. A line is scanned once, even when it overlaps several requested spans.
             for (int i = lines.IndexOf(firstLine); i < count; i++)
             {
                 ITextViewLine line = lines[i];
@@ -135,6 +134,7 @@ internal sealed class CommentTagger : ITagger<SourceLinkMarkerTag>
                         {
                             yield return tag;
                         }
+                        break;
                     }
                 }
                 if (line == lastLine)

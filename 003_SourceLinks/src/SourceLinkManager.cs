@@ -317,19 +317,23 @@ static class SourceLinkManager
             return;
 
         string p = "(?<" + KeywordGroup + ">";
+        string separator = string.Empty;
         for( int i = 0; i < keywords.Length; i++ )
         {
             string kw = keywords[ i ].Trim();
             if( kw.Length == 0 )
                 continue;
 
-            // Separators are placed by source index, not by kept keywords, so a blank first
-            // keyword gives a leading '|' and an empty alternative. With keywords "a" and "b" the
-            // group is (?<Keyword>a|b).
-            if (i != 0)
-                p += "|";
+            // Separators are placed between kept keywords, so a blank keyword gives no empty
+            // alternative. With keywords " ", "a" and "b" the group is (?<Keyword>a|b).
+            p += separator;
+            separator = "|";
             p += Regex.Escape( kw );
         }
+
+        // Blank keywords alone count as none, like an empty list.
+        if( separator.Length == 0 )
+            return;
 
         p += ")";
         // The keyword must be followed by one or more suffix characters or whitespace, so a

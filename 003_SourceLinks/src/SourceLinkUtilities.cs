@@ -59,13 +59,14 @@ internal static class SourceLinkUtilities
     {
         // Removes temporary name parts so generated solution names match their base name, e.g.
         // "Timeline_winall_5.sln" becomes "Timeline.sln".
-        path = Regex.Replace(path, @"win[0-9]+", "", RegexOptions.IgnoreCase);
-        path = Regex.Replace(path, @"store[.]sln", ".sln", RegexOptions.IgnoreCase);
-        path = Regex.Replace(path, @"all[.]sln", ".sln", RegexOptions.IgnoreCase);
-        // A numeric suffix before an extension is dropped, e.g. "a_5.sln" becomes "a.sln".
+        // A numeric suffix before an extension is dropped first, e.g. "a_5.sln" becomes "a.sln",
+        // so the "all" rule below sees the name's end.
         path = Regex.Replace(path, @"_[0-9]+([.]\w+)", "$1");
+        path = Regex.Replace(path, @"_?win[0-9]+", "", RegexOptions.IgnoreCase);
+        path = Regex.Replace(path, @"(_win)?store[.]sln", ".sln", RegexOptions.IgnoreCase);
+        path = Regex.Replace(path, @"(_win)?all[.]sln", ".sln", RegexOptions.IgnoreCase);
         // Keeps only the last depth+1 path parts, e.g. depth 2 on "C:\x\y\z\a.sln" gives
-        // "..\x\y\z\a.sln"... more precisely the text from the third separator from the end.
+        // "..\y\z\a.sln", the text from the third separator from the end.
         int i = SubString(path, depth);
         if (i != -1)
         {

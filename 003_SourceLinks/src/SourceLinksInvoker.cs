@@ -251,7 +251,12 @@ class SourceLinksInvoker : IMethodInvoker
 
     private void LogArgs(object[] args)
     {
-        // Unlike the other commands, args is not checked, so a null array throws here.
+        // A null array logs nothing, as an empty one does.
+        if (args == null)
+        {
+            return;
+        }
+
         foreach (var arg in args)
         {
             SourceLinkManager.WriteTestLog(Convert.ToString(arg), true);
@@ -264,6 +269,12 @@ class SourceLinksInvoker : IMethodInvoker
 
         if (tagger != null)
         {
+            if ((args == null) || (args.Length < 2))
+            {
+                SourceLinkManager.WriteTestLog("Invalid args count for SourceLinksAST:LogLinks;[Line1];[Line2]", true);
+                return;
+            }
+
             // Lines are compared as a half-open range: line1 is included, line2 is not.
             var line1 = Convert.ToInt32(args[0]);
             var line2 = Convert.ToInt32(args[1]);

@@ -28,6 +28,10 @@ sealed class VaMouseProcessor : MouseProcessorBase
     /// </summary>
     int myThreadID;
     object _myLock = new object();
+    /// <summary>
+    /// Held while a worker calls the plug-in, apart from _myLock, so a new hover never waits for it.
+    /// </summary>
+    object _tooltipLock = new object();
 
     public VaMouseProcessor(IWpfTextView textView, ITagAggregator<SourceLinkMarkerTag> tagAggregator, IToolTipProvider ttProvider)
         : base()
@@ -330,8 +334,8 @@ sealed class VaMouseProcessor : MouseProcessorBase
                 string text = null;
                 bool italicise = true;
 
-                // The id check, the tooltip call and the flag read each take the lock, so a newer
-                // hover can cancel this one between steps.
+                // The id check and the flag read each take the lock, so a newer hover can cancel
+                // this one between steps.
                 lock (Processor._myLock)
                 {
                     if (Processor.myThreadID != Thread.CurrentThread.ManagedThreadId)
@@ -341,9 +345,9 @@ sealed class VaMouseProcessor : MouseProcessorBase
                     }
                 }
 
-                // GetTooltip runs under the lock, so two workers never call the plug-in at the
-                // same time.
-                lock (Processor._myLock)
+                // GetTooltip runs under a lock of its own, so two workers never call the plug-in at
+                // the same time, and the UI thread never waits for the plug-in.
+                lock (Processor._tooltipLock)
                 {
                     text = TagAccess.GetTooltip();
                 }

@@ -289,7 +289,9 @@ namespace DradaVia.SourceLinks {
              // This is false only when no plugin entry is selected.
              _txtUrlExe.Enabled = _cboPlugin.SelectedIndex >= 0;
              _txtArgs.Enabled = _txtUrlExe.Enabled && lastBehaviorIndex == (int)HwLinkOptions.LinkBehavior.ShellExecute;
-             _txtArgs.Text = _txtArgs.Enabled ? linkOption.Args : String.Empty;
+             // The args stay in the field while it is disabled, so choosing Shell Execute
+             // afterwards (as LoadLinkItem does) finds them there.
+             _txtArgs.Text = linkOption.Args;
              _txtUrlExe.Text = _txtUrlExe.Enabled ? linkOption.UrlExe : String.Empty;
           };
 
@@ -395,8 +397,9 @@ namespace DradaVia.SourceLinks {
          _txtUrlExe.Text = linkOption.UrlExe;
          _txtArgs.Text = linkOption.Args;
          _cboDataType.SelectedIndex = (int)linkOption.ValueType;
-         // A plugin name that is not found gives -1, which is clamped to 0 ("None").
-         int index = Math.Max(0, _cboPlugin.FindString(linkOption.PluginName));
+         // A plugin name that is not found gives -1, which is clamped to 0 ("None"). The whole name
+         // must match, so a plugin whose name starts with it is not taken instead.
+         int index = Math.Max(0, _cboPlugin.FindStringExact(linkOption.PluginName));
          // Changing the plugin raises SelectedValueChanged, which refills the behavior list
          // through RefreshLinkBehavior, so the behavior can only be set afterwards. When the
          // plugin is unchanged, no event fires, so the refresh is called directly.
