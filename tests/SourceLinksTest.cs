@@ -44,7 +44,7 @@ public abstract class SourceLinksTest : IDisposable
         LoggingPlugin.SetLoggingEnabled(false);
         SourceLinkManager.SetTestLogEnabled(false);
         Va.SetTestLog(null);
-        SourceLinkUtilities.DeleteSubKeyTree2(RegistryRoot);
+        SourceLinkUtilities.DeleteSubKeyTree(RegistryRoot);
         SourceLinkManager.SetPlugins(m_plugins);
     }
 }

@@ -456,7 +456,7 @@ internal static class SourceLinkUtilities
     }
 
 
-    public static void DeleteSubKeyTree2(string subkey, bool throwOnMissingSubKey = false)
+    public static void DeleteSubKeyTree(string subkey, bool throwOnMissingSubKey = false)
     {
         GetRegistryBase().DeleteSubKeyTree(subkey, throwOnMissingSubKey);
     }

@@ -100,7 +100,7 @@ namespace DradaVia.SourceLinks {
 
             // The old link subkeys go first, so a removed link doesn't come back.
             foreach (string name in SourceLinkUtilities.GetSubKeyNames(key)) {
-                SourceLinkUtilities.DeleteSubKeyTree2(key + "\\" + name);
+                SourceLinkUtilities.DeleteSubKeyTree(key + "\\" + name);
             }
             for (int i = 0; i < _links.Count; i++) {
                 HwLinkOptions link = _links[i];
