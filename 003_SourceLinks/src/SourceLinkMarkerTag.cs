@@ -25,13 +25,13 @@ using DradaVia.SourceLinks;
 internal sealed class SourceLinkMarkerTag : TextMarkerTag
 {
     MarkerContext _context;
-    bool _futureExpansion_Read = false;
+    bool _contextBuilt = false;
     IVsTextBuffer _vsTextBuffer;
     readonly SnapshotSpan _span;
     readonly IPlugin _plugin;
-    readonly HwLinkOptions _e_HwLinkOptions;
+    readonly HwLinkOptions _linkOptions;
 
-    internal SourceLinkMarkerTag(Match m, Regex r, SnapshotSpan span, HwLinkOptions e_HwLinkOptions, IPlugin plugin)
+    internal SourceLinkMarkerTag(Match m, Regex r, SnapshotSpan span, HwLinkOptions linkOptions, IPlugin plugin)
         : base("MarkerFormatDefinition/VASourceLinks")
     {
         _context = new MarkerContext()
@@ -103,7 +103,7 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
 
         _span = span;
         _plugin = plugin;
-        _e_HwLinkOptions = e_HwLinkOptions;
+        _linkOptions = linkOptions;
     }
 
 
@@ -116,7 +116,7 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
         {
             // After the first build the cached context is returned unchanged, so a tag never
             // reflects later edits to its file.
-            if (_futureExpansion_Read)
+            if (_contextBuilt)
             {
                 return _context;
             }
@@ -170,7 +170,7 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
         {
             // Set in finally so the context is filled at most once, even when a step throws; later
             // calls return the cached result.
-            _futureExpansion_Read = true;
+            _contextBuilt = true;
         }
 
         return _context;
@@ -231,7 +231,7 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
 
     public void Activate()
     {
-        if (_e_HwLinkOptions == null)
+        if (_linkOptions == null)
         {
             return;
         }
@@ -254,7 +254,7 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
                     string url = _plugin.GetUrl(BuildContext());
                     if (!string.IsNullOrWhiteSpace(url))
                     {
-                        SourceLinkUtilities.OpenLink(url, string.Empty, _e_HwLinkOptions.Behavior);
+                        SourceLinkUtilities.OpenLink(url, string.Empty, _linkOptions.Behavior);
                     }
                     return;
                 }
@@ -269,16 +269,16 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
             //expand marker value
             Func<string, string> expand = ExpandVAKey;
 
-            string u = _e_HwLinkOptions.UrlExe;
+            string u = _linkOptions.UrlExe;
             if (!string.IsNullOrEmpty(u))
             {
                 // Browser links expand only KEYWORD and VALUE; program launches expand path macros
                 // in the executable and both kinds in the arguments.
-                if (_e_HwLinkOptions.Behavior != HwLinkOptions.LinkBehavior.ShellExecute)
+                if (_linkOptions.Behavior != HwLinkOptions.LinkBehavior.ShellExecute)
                 {
                     u = SourceLinkUtilities.ExpandMacros(u, expand);
                     //open in browser
-                    SourceLinkUtilities.OpenLink(u, string.Empty, _e_HwLinkOptions.Behavior);
+                    SourceLinkUtilities.OpenLink(u, string.Empty, _linkOptions.Behavior);
                 }
                 else
                 {
@@ -286,7 +286,7 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
                     Func<string, string> expandSolution = SourceLinkUtilities.CreateMacroResolver();
                     u = SourceLinkUtilities.ExpandMacros(u, expandSolution);
 
-                    string a = _e_HwLinkOptions.Args;
+                    string a = _linkOptions.Args;
                     if (!string.IsNullOrEmpty(a))
                     {
                         // Marker values are expanded before path macros, with quoting, since they
@@ -295,7 +295,7 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
                         a = SourceLinkUtilities.ExpandMacros(a, expandSolution);
                     }
 
-                    SourceLinkUtilities.OpenLink(u, a, _e_HwLinkOptions.Behavior);
+                    SourceLinkUtilities.OpenLink(u, a, _linkOptions.Behavior);
                 }
             }
         }
@@ -366,9 +366,9 @@ internal sealed class SourceLinkMarkerTag : TextMarkerTag
                 return m.Value;
             }
 
-            // Counts the double quotes before the match: an odd number of quote-separated pieces'
-            // complement means an open quote, so an even Split length says the macro sits inside a
-            // quoted argument and needs no extra quotes.
+            // Counts the double quotes before the match: an odd count, which splits the text into
+            // an even number of pieces, leaves a quote open, so the macro sits inside a quoted
+            // argument and needs no extra quotes.
             bool insideQuotes = args.Substring(0, m.Index).Split('"').Length % 2 == 0;
             int next = m.Index + m.Length;
             bool beforeQuote = next < args.Length && args[next] == '"';
