@@ -18,8 +18,8 @@ public class PackageTests : SourceLinksTest
     [Fact]
     public void PackageResourcesHoldNameDescriptionAndIcon()
     {
-        Assert.Equal("SourceLinks", VSPackageResources.GetFirstString());
-        Assert.False(string.IsNullOrEmpty(VSPackageResources.GetSecondString()));
+        Assert.Equal("SourceLinks", VSPackageResources.GetProductName());
+        Assert.False(string.IsNullOrEmpty(VSPackageResources.GetProductDescription()));
         Assert.NotNull(VSPackageResources.GetIcon());
     }
 }

@@ -46,14 +46,14 @@ internal class VSPackageResources {
     /// <summary>
     ///   Looks up the localized string with the key 110.
     /// </summary>
-    internal static string GetFirstString() {
+    internal static string GetProductName() {
         return GetResourceManager().GetString("110", resourceCulture);
     }
     
     /// <summary>
     ///   Looks up the localized string with the key 112.
     /// </summary>
-    internal static string GetSecondString() {
+    internal static string GetProductDescription() {
         return GetResourceManager().GetString("112", resourceCulture);
     }
     
