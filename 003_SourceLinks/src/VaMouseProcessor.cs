@@ -26,10 +26,10 @@ sealed class VaMouseProcessor : MouseProcessorBase
     /// <summary>
     /// Id of the most recent hover worker; a worker with another id treats itself as cancelled.
     /// </summary>
-    int myThreadID;
-    object _myLock = new object();
+    int _hoverThreadId;
+    object _hoverLock = new object();
     /// <summary>
-    /// Held while a worker calls the plug-in, apart from _myLock, so a new hover never waits for it.
+    /// Held while a worker calls the plug-in, apart from _hoverLock, so a new hover never waits for it.
     /// </summary>
     object _tooltipLock = new object();
 
@@ -162,7 +162,7 @@ sealed class VaMouseProcessor : MouseProcessorBase
         {
             HoverWorker updater = new HoverWorker()
             {
-                TagAccess = slTag,
+                Tag = slTag,
                 HoverEventArgs = e,
                 Processor = this,
                 syncContext = SynchronizationContext.Current
@@ -177,9 +177,9 @@ sealed class VaMouseProcessor : MouseProcessorBase
 
             // Recording this thread's id cancels any older worker still running, since its id no
             // longer matches.
-            lock (_myLock)
+            lock (_hoverLock)
             {
-                myThreadID = t.ManagedThreadId;
+                _hoverThreadId = t.ManagedThreadId;
             }
 
             t.Start();
@@ -191,7 +191,7 @@ sealed class VaMouseProcessor : MouseProcessorBase
     /// and displays it.
     /// </summary>
     /// <param name="text">The ToolTip text.</param>
-    private void ShowToolTip(string text, bool italicise , MouseHoverEventArgs e)
+    private void ShowToolTip(string text, bool themed , MouseHoverEventArgs e)
     {
         if (string.IsNullOrEmpty(text))
         {
@@ -199,12 +199,12 @@ sealed class VaMouseProcessor : MouseProcessorBase
         }
 
         // Only text that starts with "<FlowDocument" is parsed as XAML; other text is wrapped
-        // first when italicise is true, or shown as a plain string.
+        // first when themed is true, or shown as a plain string.
         if (text.IndexOf("<FlowDocument") == 0)
         {
             // Assume text is Xaml and shows it as is.
             
-            FlowDocumentScrollViewer docVwr = ConvertToFlowDocumentViewer(text, italicise);
+            FlowDocumentScrollViewer docVwr = ConvertToFlowDocumentViewer(text, themed);
             if (docVwr != null)
             {
                 ShowToolTip(docVwr, e);
@@ -212,7 +212,7 @@ sealed class VaMouseProcessor : MouseProcessorBase
         }
         else
         {
-            if (italicise)
+            if (themed)
             {
                 FlowDocumentScrollViewer docVwr = ConvertToFlowDocumentViewer(PluginUtils.WrapTextInFlowDocument(text), true);
                 if (docVwr != null)
@@ -227,7 +227,7 @@ sealed class VaMouseProcessor : MouseProcessorBase
         }
     }
     
-    private FlowDocumentScrollViewer ConvertToFlowDocumentViewer(string text, bool italicise)
+    private FlowDocumentScrollViewer ConvertToFlowDocumentViewer(string text, bool themed)
     {
         FlowDocument document;
 
@@ -246,9 +246,9 @@ sealed class VaMouseProcessor : MouseProcessorBase
         document.FontFamily = new FontFamily("Segoe UI");
         document.FontSize = 12;
 
-        if (italicise)
+        if (themed)
         {
-            // Italicised tooltips take Visual Studio theme brushes; others use a fixed
+            // Themed tooltips take Visual Studio theme brushes; others use a fixed
             // white-to-grey gradient.
             document.Foreground = Application.Current.FindResource(VsBrushes.CommandBarTextActiveKey) as Brush;
 
@@ -275,7 +275,7 @@ sealed class VaMouseProcessor : MouseProcessorBase
         
         flowDocVwr.BorderThickness = new Thickness(1);
 
-        if (italicise)
+        if (themed)
         {
             flowDocVwr.BorderBrush = Application.Current.FindResource(VsBrushes.CommandBarMenuBorderKey) as Brush;
         }
@@ -323,7 +323,7 @@ sealed class VaMouseProcessor : MouseProcessorBase
     class HoverWorker
     {
         public SynchronizationContext syncContext;
-        public SourceLinkMarkerTag TagAccess;
+        public SourceLinkMarkerTag Tag;
         public MouseHoverEventArgs HoverEventArgs;
         public VaMouseProcessor Processor;
 
@@ -332,13 +332,13 @@ sealed class VaMouseProcessor : MouseProcessorBase
             try
             {
                 string text = null;
-                bool italicise = true;
+                bool themed = true;
 
                 // The id check and the flag read each take the lock, so a newer hover can cancel
                 // this one between steps.
-                lock (Processor._myLock)
+                lock (Processor._hoverLock)
                 {
-                    if (Processor.myThreadID != Thread.CurrentThread.ManagedThreadId)
+                    if (Processor._hoverThreadId != Thread.CurrentThread.ManagedThreadId)
                     {
                         // Cancelled
                         return;
@@ -349,25 +349,25 @@ sealed class VaMouseProcessor : MouseProcessorBase
                 // the same time, and the UI thread never waits for the plug-in.
                 lock (Processor._tooltipLock)
                 {
-                    text = TagAccess.GetTooltip();
+                    text = Tag.GetTooltip();
                 }
 
-                lock (Processor._myLock)
+                lock (Processor._hoverLock)
                 {
-                    if (Processor.myThreadID != Thread.CurrentThread.ManagedThreadId)
+                    if (Processor._hoverThreadId != Thread.CurrentThread.ManagedThreadId)
                     {
                         // Cancelled
                         return;
                     }
 
-                    italicise = !TagAccess.GetFlags().HasFlag(PluginFlags.DisableTooltipTheming);
+                    themed = !Tag.GetFlags().HasFlag(PluginFlags.DisableTooltipTheming);
                 }
 
                 // The tooltip is shown through the captured UI context, because WPF objects must
                 // be built on the UI thread.
                 syncContext.Post(delegate
                 {
-                    Processor.ShowToolTip(text, italicise, HoverEventArgs);
+                    Processor.ShowToolTip(text, themed, HoverEventArgs);
 
                 }, null);
             }
