@@ -61,8 +61,7 @@ namespace VAOpsWPF
             IntPtr parent = NativeMethods.GetAncestor(handle, NativeMethods.GA_PARENT);
             if (parent != IntPtr.Zero)
             {
-                // The flag passed to GetNextDlgTabItem means "previous", so forward is inverted.
-                // Callers that pass true get the previous item.
+                // The flag passed to GetNextDlgTabItem means "previous", hence the negation.
                 return NativeMethods.GetNextDlgTabItem(parent, handle, forward == false);
             }
             return IntPtr.Zero;

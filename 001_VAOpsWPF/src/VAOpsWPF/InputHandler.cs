@@ -28,15 +28,14 @@ namespace VAOpsWPF
             ForeachChildOfType(scope, delegate(AccessText aTxt)
             {
                 char access_key = Char.ToUpperInvariant(aTxt.AccessKey);
-                Dictionary<char, int> dic = m_dic;
                 int count = 0;
-                if (dic.TryGetValue(access_key, out count))
+                if (m_key_counts.TryGetValue(access_key, out count))
                 {
-                    dic[access_key] = count + 1;
+                    m_key_counts[access_key] = count + 1;
                 }
                 else
                 {
-                    dic[access_key] = 1;
+                    m_key_counts[access_key] = 1;
                 }
                 return false;
             });
@@ -159,7 +158,7 @@ namespace VAOpsWPF
             if ( AccessKeyManager.IsKeyRegistered(m_scope, key.ToString()) )
             {
                 int count = 0;
-                if (!m_dic.TryGetValue(key, out count))
+                if (!m_key_counts.TryGetValue(key, out count))
                     count = 0;
                 // When more than one element shares the key, passing true only moves focus between
                 // them and never invokes one.
@@ -176,14 +175,14 @@ namespace VAOpsWPF
             {
                 m_scope = null;
             }
-            if (m_dic != null)
+            if (m_key_counts != null)
             {
-                m_dic.Clear();
-                m_dic = null;
+                m_key_counts.Clear();
+                m_key_counts = null;
             }
         }
 
         UIElement m_scope;
-        Dictionary<char, int> m_dic = new Dictionary<char, int>();
+        Dictionary<char, int> m_key_counts = new Dictionary<char, int>();
     }
 }

@@ -23,9 +23,8 @@ namespace VAOpsWPF
 
         public bool OnNoMoreTabStops(TraversalRequest request)
         {
-            // The name is inverted: true means forward, which GetNextFocusElement treats as
-            // forward. Directions not listed also stay forward.
-            bool isShiftKey = true;
+            // Directions not listed stay forward.
+            bool forward = true;
             if (request != null)
             {
                 switch (request.FocusNavigationDirection)
@@ -33,17 +32,17 @@ namespace VAOpsWPF
                     case FocusNavigationDirection.Next:
                     case FocusNavigationDirection.Right:
                     case FocusNavigationDirection.Down:
-                        isShiftKey = true;
+                        forward = true;
                         break;
                     case FocusNavigationDirection.Previous:
                     case FocusNavigationDirection.Left:
                     case FocusNavigationDirection.Up:
-                        isShiftKey = false;
+                        forward = false;
                         break;
                 }
             }
 
-            IntPtr next = FocusHandler.GetNextFocusElement(_source.Handle, isShiftKey);
+            IntPtr next = FocusHandler.GetNextFocusElement(_source.Handle, forward);
             // Returning false lets WPF wrap around inside its own content.
             if (next == IntPtr.Zero)
                 return false;

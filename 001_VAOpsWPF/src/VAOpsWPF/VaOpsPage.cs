@@ -105,17 +105,16 @@ namespace VAOpsWPF
             else if ( msg == WM_SETFOCUS)
             {
                 IKeyboardInputSink sink = m_source;
-                // The first argument means forward, but GetNextFocusElement inverts it, so prev is
-                // the tab item before this window and next the one after.
-                IntPtr prev = FocusHandler.GetNextFocusElement(m_source.Handle, true);
-                IntPtr next = FocusHandler.GetNextFocusElement(m_source.Handle, false);
-                // Focus arrived from the item that follows, meaning Shift+Tab, so focus enters at
-                // the first element. Otherwise focus from the preceding item enters at the last.
-                if ( next == wParam )
+                // next is the tab item after this window and prev the one before.
+                IntPtr next = FocusHandler.GetNextFocusElement(m_source.Handle, true);
+                IntPtr prev = FocusHandler.GetNextFocusElement(m_source.Handle, false);
+                // Focus arrived from the preceding item, meaning Tab, so focus enters at the first
+                // element. Focus from the item that follows, meaning Shift+Tab, enters at the last.
+                if ( prev == wParam )
                 {
                     sink.TabInto(new TraversalRequest(FocusNavigationDirection.First));
                 }
-                else if ( prev == wParam )  
+                else if ( next == wParam )  
                 {
                     sink.TabInto(new TraversalRequest(FocusNavigationDirection.Last));
                 }
@@ -251,7 +250,7 @@ namespace VAOpsWPF
             sourceParams.ParentWindow = Handle;
             // None keeps HwndSource from restoring focus itself; FocusHandler does that instead.
             sourceParams.RestoreFocusMode = RestoreFocusMode.None;
-            sourceParams.WindowStyle = (int)(unchecked((int)(NativeMethods.WS_VISIBLE | NativeMethods.WS_CHILD)));
+            sourceParams.WindowStyle = unchecked((int)(NativeMethods.WS_VISIBLE | NativeMethods.WS_CHILD));
                 
             m_source = CreateHwndSource(ref sourceParams);
             // Matches the dialog's control color behind transparent WPF content.
