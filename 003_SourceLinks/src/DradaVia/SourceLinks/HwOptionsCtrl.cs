@@ -17,7 +17,7 @@ namespace DradaVia.SourceLinks {
         /// only while this is set, so null means there is nothing pending to save.
         /// </summary>
         private ListViewItem _lvItemBeingEdited;
-        private List<EnabledLabelBinding> _overlays;
+        private List<EnabledLabelBinding> _labelBindings;
         private bool _autoResizedColumns = false;
 
         /// <summary>
@@ -59,19 +59,19 @@ namespace DradaVia.SourceLinks {
       
       public HwOptionsCtrl() {
          InitializeComponent();
-         // The designer text is replaced here because SetRegexMode and EnableControls compare
+         // The designer text is replaced here because SetKeywordMode and EnableControls compare
          // against this exact string to tell which layout is showing.
          lblKeywords.Text = "&Keywords";
 
-            _overlays = new List<EnabledLabelBinding>();
-            _overlays.Add(new EnabledLabelBinding(_txtArgs, lblArgs));
-            _overlays.Add(new EnabledLabelBinding(_txtName, lblName));
-            _overlays.Add(new EnabledLabelBinding(_txtKeywords, lblKeywords));
-            _overlays.Add(new EnabledLabelBinding(_txtKeywordSfx, lblKeywordSfx));
-            _overlays.Add(new EnabledLabelBinding(_cboDataType, lblValueType));
-            _overlays.Add(new EnabledLabelBinding(_txtUrlExe, lblUrlExe));
-            _overlays.Add(new EnabledLabelBinding(_cboBehavior, lblBehavior));
-            _overlays.Add(new EnabledLabelBinding(_cboPlugin, lblPlugin));
+            _labelBindings = new List<EnabledLabelBinding>();
+            _labelBindings.Add(new EnabledLabelBinding(_txtArgs, lblArgs));
+            _labelBindings.Add(new EnabledLabelBinding(_txtName, lblName));
+            _labelBindings.Add(new EnabledLabelBinding(_txtKeywords, lblKeywords));
+            _labelBindings.Add(new EnabledLabelBinding(_txtKeywordSfx, lblKeywordSfx));
+            _labelBindings.Add(new EnabledLabelBinding(_cboDataType, lblValueType));
+            _labelBindings.Add(new EnabledLabelBinding(_txtUrlExe, lblUrlExe));
+            _labelBindings.Add(new EnabledLabelBinding(_cboBehavior, lblBehavior));
+            _labelBindings.Add(new EnabledLabelBinding(_cboPlugin, lblPlugin));
       }
 
         /// <summary>
@@ -80,12 +80,12 @@ namespace DradaVia.SourceLinks {
         /// </summary>
         protected override void OnHandleDestroyed(EventArgs e)
         {
-            if (_overlays != null) {
-                foreach (var overlay in _overlays) {
-                    overlay.Dispose();
+            if (_labelBindings != null) {
+                foreach (var binding in _labelBindings) {
+                    binding.Dispose();
                 }
-                _overlays.Clear();
-                _overlays = null;
+                _labelBindings.Clear();
+                _labelBindings = null;
             }
             base.OnHandleDestroyed(e);
         }
@@ -277,7 +277,7 @@ namespace DradaVia.SourceLinks {
          _btnPluginConfig.Enabled = false;
           // Shared default layout: all three behaviors are offered and the URL and argument fields
           // show the link's own values.
-          Action action = () =>
+          Action showDefaultLayout = () =>
               {
              _cboBehavior.Items.Clear();
              _cboBehavior.Items.AddRange(new object[]{
@@ -296,7 +296,7 @@ namespace DradaVia.SourceLinks {
           };
 
          if (_cboPlugin.SelectedIndex == 0) {
-              action();
+              showDefaultLayout();
               return;
          }
 
@@ -309,7 +309,7 @@ namespace DradaVia.SourceLinks {
                try {
                   // A plugin that sets neither OverrideExecute nor OverrideUrl gets the default layout.
                   if (plugin == null || (!flags.HasFlag(PluginFlags.OverrideExecute) && !flags.HasFlag(PluginFlags.OverrideUrl))) {
-                     action();
+                     showDefaultLayout();
                   }
                   else if (flags.HasFlag(PluginFlags.OverrideExecute)) {
                      // For OverrideExecute the plugin decides the behavior, URL and arguments, so
@@ -331,7 +331,7 @@ namespace DradaVia.SourceLinks {
                      // An OverrideUrl plugin offers only two behaviors, so a previous Shell Execute
                      // choice at index 2 falls back to 0. For example, lastBehaviorIndex 2 becomes
                      // 0.
-                     if(lastBehaviorIndex >= 2 || lastBehaviorIndex <= -1) {
+                     if(lastBehaviorIndex >= (int)HwLinkOptions.LinkBehavior.ShellExecute || lastBehaviorIndex <= -1) {
                        lastBehaviorIndex = 0;
                      }
 
@@ -343,7 +343,7 @@ namespace DradaVia.SourceLinks {
                      try {
                         // The URL is asked for without a marker context, only to preview it. If
                         // that call throws, the placeholder text is shown instead.
-                        _txtUrlExe.Text = plugin.GetUrl((MarkerContext)null);
+                        _txtUrlExe.Text = plugin.GetUrl(null);
                      }
                      catch {
                         _txtUrlExe.Text = PluginDefinedStr;
@@ -353,7 +353,7 @@ namespace DradaVia.SourceLinks {
                catch (Exception) {
                   // If building the plugin-specific layout fails, the editor falls back to the
                   // default layout.
-                  action();
+                  showDefaultLayout();
                }
             }
             catch {
@@ -485,7 +485,7 @@ namespace DradaVia.SourceLinks {
                 // With the handler detached, the regex layout would stay on, so the keyword layout
                 // is restored here explicitly.
                 if (!String.Equals(lblKeywords.Text, "&Keywords")) {
-                    SetRegexMode(true);
+                    SetKeywordMode(true);
                 }
 
                 // Always reset, even if already disabled
@@ -549,10 +549,10 @@ namespace DradaVia.SourceLinks {
       }
 
       //-------------------------------------------
-      private void SetRegexMode(bool regexMode = false) {
+      private void SetKeywordMode(bool keywordMode = false) {
           // false selects the regex layout: the pattern box spans five columns and the suffix and
           // value controls are hidden. true restores the keyword layout.
-          if (!regexMode) {
+          if (!keywordMode) {
               formGrid.SetColumnSpan(_txtKeywords, 5);
               lblKeywords.Text = "Re&gex";
           }
@@ -560,25 +560,25 @@ namespace DradaVia.SourceLinks {
               formGrid.SetColumnSpan(_txtKeywords, 1);
               lblKeywords.Text = "&Keywords";                    
           }
-          lblKeywordSfx.Visible = regexMode;
-          _txtKeywordSfx.Visible = regexMode;
-          lblValueType.Visible = regexMode;
-          _cboDataType.Visible = regexMode;
+          lblKeywordSfx.Visible = keywordMode;
+          _txtKeywordSfx.Visible = keywordMode;
+          lblValueType.Visible = keywordMode;
+          _cboDataType.Visible = keywordMode;
       }
 
       //-------------------------------------------
-      // if the keywords start with a "/" then we switch to RegEx mode
+      // if the keywords start with "RE=" then we switch to RegEx mode
       private void _txtKeywords_TextChanged(object sender, EventArgs e) {
-         // normal keyword text box should not have '/ /i' around it
-         var keyword = SourceLinkManager.ExtractRegexPattern(_txtKeywords.Text);
+         // normal keyword text box should not have 'RE=' in front of it
+         var pattern = SourceLinkManager.ExtractRegexPattern(_txtKeywords.Text);
         // A non-null pattern means the text is in regex form. The label turns red while that
         // pattern is not a valid regular expression.
-        if (keyword != null) {
-            SetRegexMode(false);
-            lblKeywords.ForeColor = SourceLinkManager.IsValidRegex(keyword) ?
+        if (pattern != null) {
+            SetKeywordMode(false);
+            lblKeywords.ForeColor = SourceLinkManager.IsValidRegex(pattern) ?
               SystemColors.ControlText : Color.Red;
         } else {
-            SetRegexMode(true);
+            SetKeywordMode(true);
             lblKeywords.ForeColor = SystemColors.ControlText;
         }
       }
