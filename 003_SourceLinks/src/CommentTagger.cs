@@ -274,7 +274,7 @@ internal sealed class CommentTagger : ITagger<SourceLinkMarkerTag>
         finally
         {
             this.MatchStopwatch.Stop();
-            matchTimedOut = this.MatchStopwatch.ElapsedMilliseconds >= ((long) MatchTimeout);
+            matchTimedOut = this.MatchStopwatch.ElapsedMilliseconds >= MatchTimeout;
         }
         return null;
     }
@@ -301,7 +301,7 @@ internal sealed class CommentTagger : ITagger<SourceLinkMarkerTag>
         finally
         {
             this.MatchStopwatch.Stop();
-            matchTimedOut = this.MatchStopwatch.ElapsedMilliseconds >= ((long) MatchTimeout);
+            matchTimedOut = this.MatchStopwatch.ElapsedMilliseconds >= MatchTimeout;
         }
         return null;
     }

@@ -60,7 +60,7 @@ static class SourceLinkManager
         {
             // Validation builds the raw, uncompiled form only to see whether the constructor
             // throws, so checks stay cheap.
-            Regex re = MakeRegex( pattern, true );
+            MakeRegex( pattern, true );
         }
         catch
         {
@@ -168,7 +168,7 @@ static class SourceLinkManager
 
     internal static void SubscribeToServices()
     {
-        GetVaSettings().OnSettingsChanged += ( EventHandler<EventArgs> )OnSettingsChangedHandler;
+        GetVaSettings().OnSettingsChanged += OnSettingsChangedHandler;
         GetVaService().IsAstEnabledChanged += VaManagedService_IsAstEnabledChanged;
         // If syntax-tree mode is already on at subscription time, no change event will fire, so
         // the handler is run once by hand to load the syntax-tree options.

@@ -23,7 +23,7 @@ internal static class SourceLinkUtilities
     internal static readonly Regex MacroPattern = new Regex(@"[$][(](\w+)[)]", RegexOptions.Compiled);
 
 
-    static int SubString(string path, int depth)
+    static int IndexOfSeparatorFromEnd(string path, int depth)
     {
         int depthCount = 0;
 
@@ -67,7 +67,7 @@ internal static class SourceLinkUtilities
         path = Regex.Replace(path, @"(_win)?all[.]sln", ".sln", RegexOptions.IgnoreCase);
         // Keeps only the last depth+1 path parts, e.g. depth 2 on "C:\x\y\z\a.sln" gives
         // "..\y\z\a.sln", the text from the third separator from the end.
-        int i = SubString(path, depth);
+        int i = IndexOfSeparatorFromEnd(path, depth);
         if (i != -1)
         {
             return ".." + path.Substring(i);
@@ -584,34 +584,34 @@ internal static class SourceLinkUtilities
 
     internal class LazyPathInfo
     {
-        Func<string> f_GetString;
-        string solutionPath;
+        Func<string> pathSource;
+        string path;
         string dir;
         string name;
         string ext;
 
 
-        public LazyPathInfo(Func<string> _f_GetString)
+        public LazyPathInfo(Func<string> getPath)
         {
-            f_GetString = _f_GetString;
+            pathSource = getPath;
         }
 
 
         void Load()
         {
-            if (f_GetString == null)
+            if (pathSource == null)
             {
                 return;
             }
 
-            solutionPath = f_GetString();
+            path = pathSource();
             // The source is cleared after the first call so the path is fetched once, even when it
             // is blank.
-            f_GetString = null;
-            if (string.IsNullOrWhiteSpace(solutionPath))
+            pathSource = null;
+            if (string.IsNullOrWhiteSpace(path))
             {
                 // Blank paths become null, so all getters then return their default value.
-                solutionPath = null;
+                path = null;
             }
         }
 
@@ -619,7 +619,7 @@ internal static class SourceLinkUtilities
         public string GetPath(string defaultValue = null)
         {
             Load();
-            return solutionPath ?? defaultValue;
+            return path ?? defaultValue;
         }
 
 
@@ -627,14 +627,14 @@ internal static class SourceLinkUtilities
         {
             Load();
 
-            if (string.IsNullOrEmpty(solutionPath)) 
+            if (string.IsNullOrEmpty(path)) 
             {
                 return defaultValue;
             }
 
             if (string.IsNullOrEmpty(dir)) 
             {
-                dir = Path.GetDirectoryName(solutionPath);
+                dir = Path.GetDirectoryName(path);
             }
 
             return dir ?? defaultValue;
@@ -645,14 +645,14 @@ internal static class SourceLinkUtilities
         {
             Load();
 
-            if (string.IsNullOrEmpty(solutionPath)) 
+            if (string.IsNullOrEmpty(path)) 
             {
                 return defaultValue;
             }
 
             if (string.IsNullOrEmpty(name)) 
             {
-                name = Path.GetFileNameWithoutExtension(solutionPath);
+                name = Path.GetFileNameWithoutExtension(path);
             }
 
             return name ?? defaultValue;
@@ -663,14 +663,14 @@ internal static class SourceLinkUtilities
         {
             Load();
 
-            if (string.IsNullOrEmpty(solutionPath)) 
+            if (string.IsNullOrEmpty(path)) 
             {
                 return defaultValue;
             }
 
             if (string.IsNullOrEmpty(ext)) 
             {
-                ext = Path.GetExtension(solutionPath);
+                ext = Path.GetExtension(path);
             }
 
             return ext ?? defaultValue;
